@@ -85,6 +85,9 @@ namespace HIS.Cloud.Manager.Manager
                     // log entry at all.
                     if (dto != null)
                     {
+                        // Normalised once here, so de-duplication and the stored check compare
+                        // numbers in the same form as the saved Phone.
+                        dto.MobileNumber = NormalizePhoneNumber(dto.MobileNumber);
                         allLeads.Add((dto, blob.FileName, blob.JsonContent));
                     }
                 }
@@ -123,8 +126,7 @@ namespace HIS.Cloud.Manager.Manager
 
             // 5. Find existing mobiles from DB
             var mobileList = uniqueLeads.Select(x => x.dto.MobileNumber).ToList();
-            // The stored check also uses raw numbers, while Phone is saved in normalised form.
-            // This match only succeeds if the repository compares in the same form.
+            // These numbers were normalised at parsing, the same form in which Phone is saved.
             var existingMobiles = await _repository.GetExistingMobilesAsync(mobileList);
 
             var existingSet = new HashSet<string>(existingMobiles);

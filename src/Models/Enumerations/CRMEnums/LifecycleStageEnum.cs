@@ -1,0 +1,7 @@
+namespace HIS.Models.Enumerations.CRMEnums
+{
+    public enum LifecycleStageEnum
+    {
+        Subscriber
+    }
+}

@@ -1,0 +1,7 @@
+namespace HIS.Models.Enumerations.LeadEnums
+{
+    public enum LeadTypeEnum
+    {
+        Lead
+    }
+}
