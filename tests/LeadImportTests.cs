@@ -1,4 +1,5 @@
 using Azure.Storage.Blobs;
+using HIS.Cloud.Manager.Manager;
 using HIS.Contract.Manager.Cloud;
 using HIS.DBConnect.Entities.CRMModule;
 using Microsoft.EntityFrameworkCore;
@@ -48,7 +49,8 @@ public class LeadImportTests
         Assert.Equal(files.Keys.Order(), logs.Keys.Order());
         Assert.Equal("Failed", logs["broken.json"]);
         Assert.Equal("Duplicate", logs["stored.json"]);
-        Assert.All(logs.Where(l => l.Key is not ("broken.json" or "stored.json")), l => Assert.Equal("Success", l.Value));
+        Assert.Equal("Duplicate", logs["a2.json"]);
+        Assert.All(logs.Where(l => l.Key is not ("broken.json" or "stored.json" or "a2.json")), l => Assert.Equal("Success", l.Value));
         var lastRun = await provider.WithDbAsync(db => db.GetRunTimeAsync("LeadImport"));
         Assert.NotNull(lastRun);
 
@@ -65,6 +67,36 @@ public class LeadImportTests
         Assert.Equal(7, await provider.WithDbAsync(db => db.Lead.CountAsync()));
         Assert.Equal(new[] { "Duplicate", "Success" },
             await provider.WithDbAsync(db => db.BlobFileLogs.Where(l => l.FileName == "a1.json").Select(l => l.Status).OrderBy(s => s).ToListAsync()));
+    }
+
+    /// <summary>The real fetch, then, once a second has passed, one more file uploaded.</summary>
+    class UploadAfterListing(BlobLeadManager blobs, BlobContainerClient container) : IBlobLeadManager
+    {
+        public async Task<List<(string FileName, string JsonContent, DateTimeOffset? lastModified)>> FetchJsonsAsync(DateTime? lastRun)
+        {
+            var results = await blobs.FetchJsonsAsync(lastRun);
+            if (results.Any(r => r.FileName == "first.json"))
+            {
+                await Task.Delay(1100);
+                await container.GetBlobClient("late.json").UploadAsync(BinaryData.FromString("""{"mobileNumber": "0577777777"}"""));
+            }
+            return results;
+        }
+    }
+
+    [Fact]
+    public async Task SyncDataAsync_FetchesFileUploadedDuringTheRunNextTime()
+    {
+        const string name = "leadimportlate";
+        await using var provider = await TestServices.StartAsync(name, services => services.AddScoped<IBlobLeadManager>(sp =>
+            new UploadAfterListing(ActivatorUtilities.CreateInstance<BlobLeadManager>(sp), sp.GetRequiredService<BlobServiceClient>().GetBlobContainerClient(name))));
+        await provider.GetRequiredService<BlobServiceClient>().GetBlobContainerClient(name)
+            .GetBlobClient("first.json").UploadAsync(BinaryData.FromString("""{"mobileNumber": "0566666666"}"""));
+
+        await provider.RunAsync<ILeadImportManager>(job => job.SyncDataAsync());
+        await provider.RunAsync<ILeadImportManager>(job => job.SyncDataAsync());
+
+        Assert.Equal(new[] { "+966566666666", "+966577777777" }, await provider.WithDbAsync(db => db.Lead.Select(l => l.Phone).OrderBy(p => p).ToListAsync()));
     }
 
     [Fact]

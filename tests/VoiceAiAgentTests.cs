@@ -14,7 +14,7 @@ public class VoiceAiAgentTests
         });
 
     static Lead NewLead(string name, bool isDelete = false) =>
-        new() { Id = Guid.NewGuid(), FirstName = name, IsActive = true, IsDelete = isDelete, CreatedOn = DateTime.UtcNow };
+        new() { Id = Guid.NewGuid(), FirstName = name, Phone = "+966501234567", IsActive = true, IsDelete = isDelete, CreatedOn = DateTime.UtcNow };
 
     [Fact]
     public async Task ProcessPendingCallsAsync_CallsEachNewLeadOnce()

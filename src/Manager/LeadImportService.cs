@@ -36,12 +36,13 @@ namespace HIS.Cloud.Manager.Manager
         /// <summary>
         /// Runs in this order: fetch new blobs, parse them, drop repeated numbers within the batch,
         /// skip numbers already stored, insert the leads, write one log per file, then save the run
-        /// time. The run time is written only on the path that reaches the insert step.
+        /// time, taken before the listing.
         /// </summary>
         public async Task SyncDataAsync()
         {
             // Fetch Json's from Azure Blob Container
             var lastRun = await _jobRepo.GetLastRunTimeAsync();
+            var runStart = DateTime.UtcNow;
           
             var blobs = await _blobService.FetchJsonsAsync(lastRun);
 
@@ -109,12 +110,13 @@ namespace HIS.Cloud.Manager.Manager
            
 
 
-            // When every file was a duplicate or failed, the logs are saved but the last run time
-            // is not moved. The same blobs are fetched again on the next run.
+            // When every file was a duplicate or failed, the logs are saved and the run time moved,
+            // so the same blobs are not fetched again on the next run.
             if (!allLeads.Any())
             {
                 if (fileLogs.Any())
                     await _jobRepo.InsertFileLogsAsync(fileLogs);
+                await _jobRepo.UpdateLastRunTimeAsync(runStart);
                 return;
             }
 
@@ -147,7 +149,7 @@ namespace HIS.Cloud.Manager.Manager
             var logs = allLeads.Select(item => new BlobFileLogs
             {              
                 FileName = item.FileName,
-                Status = existingSet.Contains(item.dto.MobileNumber) ? "Duplicate" : "Success",
+                Status = existingSet.Contains(item.dto.MobileNumber) || !uniqueLeads.Contains(item) ? "Duplicate" : "Success",
                 JsonData = item.JsonString            
             }).ToList();
             logs.AddRange(fileLogs);
@@ -157,9 +159,10 @@ namespace HIS.Cloud.Manager.Manager
             {
                 await _jobRepo.InsertFileLogsAsync(logs);
             }
-            // DateTime.UtcNow is taken after the uploads were read, so a blob written during the
-            // run with an earlier timestamp is skipped next time.
-            await _jobRepo.UpdateLastRunTimeAsync(DateTime.UtcNow);
+            // The time taken before the listing, so a blob written during the run is fetched next
+            // time, unless it falls in the whole second in which the run began (blob times keep
+            // whole seconds).
+            await _jobRepo.UpdateLastRunTimeAsync(runStart);
 
             _logger.LogInformation("Sync completed.");
         }

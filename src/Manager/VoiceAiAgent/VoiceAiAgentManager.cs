@@ -51,7 +51,7 @@ namespace HIS.Cloud.Manager.Manager.VoiceAiAgent
                         {
                             lead_id = lead.Id.ToString(),
                             name = lead.FirstName,
-                            number = "",
+                            number = lead.Phone ?? string.Empty,
                             SpecialtyInterest = lead.SpecialtyInterest ?? string.Empty,
                             description = lead.Description
                         };
