@@ -126,7 +126,7 @@ namespace HIS.Cloud.Manager.Manager
                 .Select(g => g.First())
                 .ToList();
 
-            // 5. Find existing mobiles from DB
+            // Find existing mobiles from DB
             var mobileList = uniqueLeads.Select(x => x.dto.MobileNumber).ToList();
             // These numbers were normalised at parsing, the same form in which Phone is saved.
             var existingMobiles = await _repository.GetExistingMobilesAsync(mobileList);
