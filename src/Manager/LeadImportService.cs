@@ -177,15 +177,15 @@ namespace HIS.Cloud.Manager.Manager
             {
                 Id = Guid.NewGuid(),
 
-                // ✅ Defaults for missing values
+                // Defaults for missing values
                 FirstName = (dto.Name ?? "Unknown").Trim(),
                 LastName = "",
                 Phone = NormalizePhoneNumber(dto.MobileNumber),
 
-                // ✅ Platform + Department as Description
+                // Platform + Department as Description
                 Description = $"Platform: {dto.Platform} | Department: {dto.Department}",
 
-                // ✅ Default field values
+                // Default field values
                  LeadType = LeadTypeEnum.Lead.ToString(),
                 LifecycleStage = LifecycleStageEnum.Subscriber.ToString(),
                 LeadScore = 0,
@@ -197,10 +197,10 @@ namespace HIS.Cloud.Manager.Manager
                 EntityId = AppConstants.EntityId,
                 CreatedBy = AppConstants.DefaultUserId, 
                
-                // ✅ Assign default owner
+                // Assign default owner
                 OwnerId = AppConstants.DefaultUserId, 
                 
-                // ✅ FK references
+                // FK references
                 LeadStatusId = LeadStatusId,
                 LeadSourceId = LeadSourceId,
 
